@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlServerCe;
 using System.IO;
 using TeltaTec.BusinessRules;
 using TeltaTec.DataAccess;
@@ -23,6 +24,41 @@ namespace TeltaTec.Tests
             Directory.CreateDirectory(DataFolder + "Archives");
             BudgetSetup.CreateNewDataFile(this.Name);
             BudgetSetup.CreateDBTables();
+        }
+
+        /// <summary>
+        /// Writes a transaction with one line, and moves the balances as the program does.
+        /// </summary>
+        protected static TransactionElement Post(DateTime date, TransactionTypeEnum type, Guid accountID, Guid categoryID, decimal amount)
+        {
+            FinancialTransaction transaction = new FinancialTransaction();
+            transaction.TransactionDate = date;
+            transaction.TransactionType = type;
+            transaction.Description = "Shop";
+            transaction.InsertIntoDatabase();
+            TransactionElement element = new TransactionElement();
+            element.TransactionID = transaction.TransactionID;
+            element.AccountID = accountID;
+            element.CategoryID = categoryID;
+            element.Amount = amount;
+            element.SequenceNumber = 1;
+            element.InsertIntoDatabase();
+            if (accountID != Guid.Empty)
+            {
+                BankAccount.AddToBalance(accountID, amount);
+            }
+            if (categoryID != Guid.Empty)
+            {
+                BudgetCategory.AddToBalance(categoryID, amount);
+            }
+            return element;
+        }
+
+        protected static object Scalar(string sql)
+        {
+            SqlCeCommand command = DataManager.GetCommand();
+            command.CommandText = sql;
+            return command.ExecuteScalar();
         }
 
         public void Dispose()
