@@ -77,6 +77,11 @@ namespace System.Data.SqlServerCe
                 {
                     value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()), CultureInfo.InvariantCulture);
                 }
+                // An amount keeps four decimal places, as SQL Server Compact rounds it to money.
+                else if (value is decimal)
+                {
+                    value = Math.Round((decimal)value, 4, MidpointRounding.AwayFromZero);
+                }
                 command.Parameters.Add(new SqliteParameter(parameter.Name, value));
             }
             return command;
