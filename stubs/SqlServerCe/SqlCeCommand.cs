@@ -64,6 +64,9 @@ namespace System.Data.SqlServerCe
 
         private SqliteCommand Prepare(string sql)
         {
+            // Text compares, sorts and is made distinct without regard to case, as SQL Server
+            // Compact's default collation does.
+            sql = Regex.Replace(sql, @"\bnvarchar\(\d+\)", "$0 COLLATE NOCASE", RegexOptions.IgnoreCase);
             SqliteCommand command = new SqliteCommand(ResolveOrderBy(sql), this.Connection.Inner);
             if (this.Transaction != null)
             {

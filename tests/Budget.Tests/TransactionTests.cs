@@ -96,16 +96,16 @@ namespace TeltaTec.Tests
         [Fact]
         public void PayeeListIsDistinctSortedAndLeavesOutRebalancing()
         {
-            foreach (string payee in new[] { "Grocer", "Baker", "Grocer" })
+            foreach (string payee in new[] { "Grocer", "Baker", "Grocer", "apple" })
             {
                 Describe(Post(DateTime.Today, TransactionTypeEnum.Unknown, Cash, Guid.Empty, 1m), payee);
             }
             Post(DateTime.Today, TransactionTypeEnum.HiddenForRebalancing, Cash, Guid.Empty, 1m);
-            Assert.Equal(new[] { "Baker", "Grocer" }, FinancialTransaction.GetPayeeList());
-            Assert.Equal(new[] { "Baker", "Grocer" }, FinancialTransaction.PayeeList);
+            Assert.Equal(new[] { "apple", "Baker", "Grocer" }, FinancialTransaction.GetPayeeList());
+            Assert.Equal(new[] { "apple", "Baker", "Grocer" }, FinancialTransaction.PayeeList);
             FinancialTransaction.AddToPayeeList("Butcher");
-            Assert.Equal(new[] { "Baker", "Grocer", "Butcher" }, FinancialTransaction.AddToPayeeList("Baker"));
-            Assert.Equal(new[] { "Baker", "Grocer" }, FinancialTransaction.GetPayeeList());
+            Assert.Equal(new[] { "apple", "Baker", "Grocer", "Butcher" }, FinancialTransaction.AddToPayeeList("Baker"));
+            Assert.Equal(new[] { "apple", "Baker", "Grocer" }, FinancialTransaction.GetPayeeList());
         }
 
         [Fact]
