@@ -58,8 +58,8 @@ namespace TeltaTec.Tests
         [Fact]
         public void ListsFilterCreditCardsAndHiddenAccounts()
         {
-            Add("Visa", AccountTypeEnum.Credit, false, 10m);
-            Add("Old savings", AccountTypeEnum.Unknown, true, 20m);
+            AddAccount("Visa", AccountTypeEnum.Credit, false, 10m);
+            AddAccount("Old savings", AccountTypeEnum.Unknown, true, 20m);
             Assert.Equal(new[] { "Cash", "Checking Account", "Visa", "Old savings" }, Names(BankAccount.GetAccounts(true, true)));
             Assert.Equal(new[] { "Cash", "Checking Account", "Visa" }, Names(BankAccount.GetAccounts(true, false)));
             Assert.Equal(new[] { "Cash", "Checking Account", "Old savings" }, Names(BankAccount.GetAccounts(false, true)));
@@ -71,8 +71,8 @@ namespace TeltaTec.Tests
         {
             Assert.Equal(0m, BankAccount.GetBankAccountTotal());
             BankAccount.AddToBalance(DataManager.CashAccountID, 100m);
-            Add("Visa", AccountTypeEnum.Credit, false, 10m);
-            Add("Old savings", AccountTypeEnum.Unknown, true, 20.25m);
+            AddAccount("Visa", AccountTypeEnum.Credit, false, 10m);
+            AddAccount("Old savings", AccountTypeEnum.Unknown, true, 20.25m);
             Assert.Equal(120.25m, BankAccount.GetBankAccountTotal());
             foreach (BankAccount account in BankAccount.GetAccounts(true, true))
             {
@@ -92,18 +92,6 @@ namespace TeltaTec.Tests
             BankAccount.FixBalances();
             Assert.Equal(70m, BankAccount.GetAccount(DataManager.CashAccountID).Balance);
             Assert.Equal(0m, BankAccount.GetAccount(DataManager.PrimaryCheckingAccountID).Balance);
-        }
-
-        private static void Add(string name, AccountTypeEnum type, bool hidden, decimal balance)
-        {
-            BankAccount account = new BankAccount();
-            account.AccountName = name;
-            account.AccountType = type;
-            account.Balance = balance;
-            account.SequenceNumber = BankAccount.GetNextSequenceNumber();
-            account.Insert();
-            account.IsHidden = hidden;
-            account.UpdateIsHidden();
         }
 
         private static string[] Names(List<BankAccount> accounts)

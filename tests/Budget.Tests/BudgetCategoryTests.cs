@@ -88,10 +88,10 @@ namespace TeltaTec.Tests
         [Fact]
         public void ListsLeaveOutHiddenAndNegativeBalancesOnlyThoseToClear()
         {
-            Add("Food", CategoryTypeEnum.Variable, -10m, false);
-            Add("Old", CategoryTypeEnum.Variable, -10m, true);
-            Add("Pocket", CategoryTypeEnum.Personal, -10m, false);
-            Add("Rent", CategoryTypeEnum.Fixed, 10m, false);
+            AddCategory("Food", CategoryTypeEnum.Variable, -10m, false);
+            AddCategory("Old", CategoryTypeEnum.Variable, -10m, true);
+            AddCategory("Pocket", CategoryTypeEnum.Personal, -10m, false);
+            AddCategory("Rent", CategoryTypeEnum.Fixed, 10m, false);
             Assert.Equal(new[] { "Income", "Food", "Old", "Pocket", "Rent", "Unallocated funds" }, Names(BudgetCategory.GetCategories(true)));
             Assert.Equal(new[] { "Income", "Food", "Pocket", "Rent", "Unallocated funds" }, Names(BudgetCategory.GetCategories(false)));
             Assert.Equal(new[] { "Food" }, Names(BudgetCategory.GetCategoriesWithNegativeBalances()));
@@ -121,7 +121,7 @@ namespace TeltaTec.Tests
         [Fact]
         public void VariableAllocationAddsTheYearsSpendingAndKeepsToItsLimit()
         {
-            BudgetCategory food = Add("Food", CategoryTypeEnum.Variable, 0m, false);
+            BudgetCategory food = AddCategory("Food", CategoryTypeEnum.Variable, 0m, false);
             food.EstimatedWeeklyAmount = 10m;
             food.AllocationLimit = 5m;
             DateTime updateDate = new DateTime(2026, 3, 2);
@@ -148,8 +148,8 @@ namespace TeltaTec.Tests
         [Fact]
         public void WeeklyAllocationFillsEachVisibleCategory()
         {
-            BudgetCategory food = Add("Food", CategoryTypeEnum.Variable, 1m, false);
-            BudgetCategory old = Add("Old", CategoryTypeEnum.Variable, 1m, true);
+            BudgetCategory food = AddCategory("Food", CategoryTypeEnum.Variable, 1m, false);
+            BudgetCategory old = AddCategory("Old", CategoryTypeEnum.Variable, 1m, true);
             BudgetCategory.UpdateAllocation(food.CategoryID, 20m, -1m, 20m);
             BudgetCategory.UpdateAllocation(old.CategoryID, 20m, -1m, 20m);
             BudgetCategory.DoWeeklyAllocation();
@@ -161,7 +161,7 @@ namespace TeltaTec.Tests
         [Fact]
         public void FixBalancesSumsEachCategorysLines()
         {
-            BudgetCategory food = Add("Food", CategoryTypeEnum.Variable, 0m, true);
+            BudgetCategory food = AddCategory("Food", CategoryTypeEnum.Variable, 0m, true);
             Post(DateTime.Today, TransactionTypeEnum.Unknown, Guid.Empty, food.CategoryID, 100m);
             Post(DateTime.Today, TransactionTypeEnum.Unknown, Guid.Empty, food.CategoryID, -30.5m);
             BudgetCategory.UpdateAllocation(food.CategoryID, 20m, -1m, 20m);
@@ -170,16 +170,6 @@ namespace TeltaTec.Tests
             BudgetCategory.FixBalances();
             Assert.Equal(69.5m, BudgetCategory.GetCategory(food.CategoryID).Balance);
             Assert.Equal(0m, BudgetCategory.GetCategory(DataManager.IncomeCategoryID).Balance);
-        }
-
-        private static BudgetCategory Add(string name, CategoryTypeEnum type, decimal balance, bool hidden)
-        {
-            BudgetCategory category = new BudgetCategory(name, type, BudgetCategory.GetNextSequenceNumber());
-            category.Balance = balance;
-            category.IsHidden = hidden;
-            category.Insert();
-            category.UpdateCategoryType();
-            return category;
         }
 
         private static string[] Names(List<BudgetCategory> categories)

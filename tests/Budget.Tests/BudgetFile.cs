@@ -54,6 +54,28 @@ namespace TeltaTec.Tests
             return element;
         }
 
+        protected static void AddAccount(string name, AccountTypeEnum type, bool hidden, decimal balance)
+        {
+            BankAccount account = new BankAccount();
+            account.AccountName = name;
+            account.AccountType = type;
+            account.Balance = balance;
+            account.SequenceNumber = BankAccount.GetNextSequenceNumber();
+            account.Insert();
+            account.IsHidden = hidden;
+            account.UpdateIsHidden();
+        }
+
+        protected static BudgetCategory AddCategory(string name, CategoryTypeEnum type, decimal balance, bool hidden)
+        {
+            BudgetCategory category = new BudgetCategory(name, type, BudgetCategory.GetNextSequenceNumber());
+            category.Balance = balance;
+            category.IsHidden = hidden;
+            category.Insert();
+            category.UpdateCategoryType();
+            return category;
+        }
+
         protected static object Scalar(string sql)
         {
             SqlCeCommand command = DataManager.GetCommand();

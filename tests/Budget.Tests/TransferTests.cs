@@ -46,7 +46,7 @@ namespace TeltaTec.Tests
         [Fact]
         public void MainWindowTransfersBetweenCategories()
         {
-            BudgetCategory groceries = AddCategory("Groceries", CategoryTypeEnum.Variable);
+            BudgetCategory groceries = AddCategory("Groceries", CategoryTypeEnum.Variable, 0m, false);
             using (Form1 mainWindow = new Form1())
             {
                 mainWindow.Show();
@@ -89,8 +89,8 @@ namespace TeltaTec.Tests
         [Fact]
         public void CreditCardIsOnlyASourceAndMakesACashAdvance()
         {
-            AddAccount("Visa", AccountTypeEnum.Credit, false);
-            AddAccount("Old savings", AccountTypeEnum.Unknown, true);
+            AddAccount("Visa", AccountTypeEnum.Credit, false, 0m);
+            AddAccount("Old savings", AccountTypeEnum.Unknown, true, 0m);
             Transfer(true, null, dialog =>
             {
                 Assert.Equal(new[] { "Cash", "Checking Account", "Visa" }, Items(dialog, "comboBoxFrom"));
@@ -105,7 +105,7 @@ namespace TeltaTec.Tests
         [Fact]
         public void PersonalCategoryMakesASpecialTransfer()
         {
-            BudgetCategory personal = AddCategory("Pocket", CategoryTypeEnum.Personal);
+            BudgetCategory personal = AddCategory("Pocket", CategoryTypeEnum.Personal, 0m, false);
             Transfer(false, null, dialog => Save(dialog, "Income", "Pocket", "5"));
             CategoryTransactionElement line = Assert.Single(CategoryTransactionElement.GetCategoryTransactions(personal.CategoryID));
             Assert.Equal(TransactionTypeEnum.SpecialTransfer, line.TransactionType);
@@ -193,24 +193,6 @@ namespace TeltaTec.Tests
         private static FinancialTransaction OnlyTransactionOf(Guid accountID)
         {
             return FinancialTransaction.GetTransaction(Assert.Single(AccountTransactionElement.GetAccountTransactions(accountID)).TransactionID);
-        }
-
-        private static void AddAccount(string name, AccountTypeEnum type, bool hidden)
-        {
-            BankAccount account = new BankAccount();
-            account.AccountName = name;
-            account.AccountType = type;
-            account.SequenceNumber = BankAccount.GetNextSequenceNumber();
-            account.Insert();
-            account.IsHidden = hidden;
-            account.UpdateIsHidden();
-        }
-
-        private static BudgetCategory AddCategory(string name, CategoryTypeEnum type)
-        {
-            BudgetCategory category = new BudgetCategory(name, type, BudgetCategory.GetNextSequenceNumber());
-            category.Insert();
-            return category;
         }
     }
 }
