@@ -19,15 +19,17 @@ namespace TeltaTec.Views
 
         private void buttonAccountTransfer_Click(object sender, EventArgs e)
         {
-            using (AddTransferForm transferForm = new AddTransferForm(null, true))
-            {
-                transferForm.ShowDialog(this);
-            }
+            this.ShowTransferForm(true);
         }
 
         private void buttonCategoryTransfer_Click(object sender, EventArgs e)
         {
-            using (AddTransferForm transferForm = new AddTransferForm(null, false))
+            this.ShowTransferForm(false);
+        }
+
+        private void ShowTransferForm(bool isAccount)
+        {
+            using (AddTransferForm transferForm = new AddTransferForm(null, isAccount))
             {
                 transferForm.ShowDialog(this);
             }
