@@ -34,11 +34,15 @@ namespace TeltaTec.DataAccess
         }
 
         /// <summary>
-        /// Switching files drops the cached connection without closing it, so the next
-        /// GetConnection opens the newly named file under the user's Documents folder.
+        /// Switching files closes and drops the cached connection, so the next GetConnection
+        /// opens the newly named file under the user's Documents folder.
         /// </summary>
         public static void SetConnectionString(string filename)
         {
+            if (_activeConnection != null)
+            {
+                _activeConnection.Close();
+            }
             _activeConnection = null;
             _dbName = filename;
             filename = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Fernvale Works\\Budget Prime\\" + filename;
@@ -68,12 +72,12 @@ namespace TeltaTec.DataAccess
                 return _activeConnection;
             }
             SqlCeConnection tempConn = new SqlCeConnection(ConnectionString);
-            _activeConnection = tempConn;
 
             if (tempConn.State != System.Data.ConnectionState.Open)
             {
                 tempConn.Open();
             }
+            _activeConnection = tempConn;
             return tempConn;
         }
 
@@ -165,10 +169,17 @@ namespace TeltaTec.DataAccess
             string fromFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Fernvale Works\\Budget Prime\\" + _dbName + ".sdf";
             string toFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Fernvale Works\\Budget Prime\\Backups\\" + _dbName + " " + workDate.ToString() + ".sdf";
 
-            // An existing backup of the same name is overwritten. LastBackup is recorded only
-            // after the copy and reopen succeed, so a failed copy is retried on a later run.
-            File.Copy(fromFile, toFile, true);
-            _activeConnection.Open();
+            // An existing backup of the same name is overwritten. The file is reopened whether or
+            // not the copy succeeds, and LastBackup is recorded only after a good copy, so a
+            // failed copy is retried on a later run.
+            try
+            {
+                File.Copy(fromFile, toFile, true);
+            }
+            finally
+            {
+                _activeConnection.Open();
+            }
             SummaryData.UpdateLastBackup(dateOfBackup);
         }
 
@@ -186,8 +197,14 @@ namespace TeltaTec.DataAccess
             string fromFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Fernvale Works\\Budget Prime\\" + _dbName + ".sdf";
             string toFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Fernvale Works\\Budget Prime\\Archives\\" + _dbName + " " + backupYear.ToString() + ".sdf";
 
-            File.Copy(fromFile, toFile, true);
-            _activeConnection.Open();
+            try
+            {
+                File.Copy(fromFile, toFile, true);
+            }
+            finally
+            {
+                _activeConnection.Open();
+            }
         }
 
         /// <summary>
@@ -210,8 +227,14 @@ namespace TeltaTec.DataAccess
 
             string toFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Fernvale Works\\Budget Prime\\" + _dbName + ".sdf";
 
-            File.Copy(sourceFile, toFile, true);
-            _activeConnection.Open();
+            try
+            {
+                File.Copy(sourceFile, toFile, true);
+            }
+            finally
+            {
+                _activeConnection.Open();
+            }
         }
     }
 }

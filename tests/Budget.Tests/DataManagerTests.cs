@@ -58,6 +58,26 @@ namespace TeltaTec.Tests
         }
 
         [Fact]
+        public void AFailedCopyLeavesTheFileOpenAndTheBackupDue()
+        {
+            DateTime nextMonth = DateTime.Today.AddMonths(1);
+            Assert.ThrowsAny<IOException>(() => DataManager.RestoreFile(this.Name + " 2024", false));
+            Assert.Equal(0m, BankAccount.GetAccount(DataManager.CashAccountID).Balance);
+            Directory.Move(DataFolder + "Backups", DataFolder + this.Name);
+            try
+            {
+                Assert.ThrowsAny<IOException>(() => DataManager.BackupFileIfDue(nextMonth));
+                Assert.Equal(DateTime.Today, SummaryData.GetData().LastBackup);
+            }
+            finally
+            {
+                Directory.Move(DataFolder + this.Name, DataFolder + "Backups");
+            }
+            DataManager.BackupFileIfDue(nextMonth);
+            Assert.Equal(nextMonth, SummaryData.GetData().LastBackup);
+        }
+
+        [Fact]
         public void ArchivesAndRestoresFromTheArchive()
         {
             BankAccount.AddToBalance(DataManager.CashAccountID, 25m);
