@@ -169,14 +169,18 @@ namespace TeltaTec.Views
 
         private void buttonSaveClose_Click(object sender, EventArgs e)
         {
-            this.SaveData();
-            this.CloseForm();
+            if (this.SaveData())
+            {
+                this.CloseForm();
+            }
         }
 
         private void buttonSaveContinue_Click(object sender, EventArgs e)
         {
-            this.SaveData();
-            this.ClearData();
+            if (this.SaveData())
+            {
+                this.ClearData();
+            }
         }
 
         private void buttonCancel_Click(object sender, EventArgs e)
@@ -189,7 +193,11 @@ namespace TeltaTec.Views
             base.Close();
         }
 
-        private void SaveData()
+        /// <summary>
+        /// Returns false when the save failed and was rolled back; the error is shown and the
+        /// entries stay in the form.
+        /// </summary>
+        private bool SaveData()
         {
             DataManager.BeginTransaction();
             // Elements are numbered 1 for the source and 2 for the destination.
@@ -288,10 +296,14 @@ namespace TeltaTec.Views
                 }
                 DataManager.CommitTransaction();
             }
-            catch
+            catch (Exception ex)
             {
                 DataManager.RollbackTransaction();
+                CTMessageForm msg = new CTMessageForm(ex.Message, false);
+                msg.ShowDialog();
+                return false;
             }
+            return true;
         }
 
         private void ClearData()

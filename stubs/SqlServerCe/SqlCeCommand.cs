@@ -80,9 +80,14 @@ namespace System.Data.SqlServerCe
                 {
                     value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()), CultureInfo.InvariantCulture);
                 }
-                // An amount keeps four decimal places, as SQL Server Compact rounds it to money.
+                // An amount keeps four decimal places, as SQL Server Compact rounds it to money, and
+                // one past money's range is refused as it refuses it.
                 else if (value is decimal)
                 {
+                    if (Math.Abs((decimal)value) > 922337203685477.5807m)
+                    {
+                        throw new OverflowException("The amount " + value + " is outside the range of money.");
+                    }
                     value = Math.Round((decimal)value, 4, MidpointRounding.AwayFromZero);
                 }
                 command.Parameters.Add(new SqliteParameter(parameter.Name, value));

@@ -169,6 +169,23 @@ namespace TeltaTec.Tests
             Assert.Equal(2, AccountTransactionElement.GetAccountTransactions(Checking).Count);
         }
 
+        [Fact]
+        public void AFailedSaveIsToldAndLeavesTheDialogOpen()
+        {
+            Transfer(true, null, dialog =>
+            {
+                Dialogs.Answering(() => Save(dialog, "Checking Account", "Cash", "1000000000000000"), message =>
+                {
+                    Assert.IsType<CTMessageForm>(message);
+                    Dialogs.Click(message, "buttonOK");
+                });
+                Assert.True(dialog.Visible);
+                Dialogs.Click(dialog, "buttonCancel");
+            });
+            Assert.Empty(AccountTransactionElement.GetAccountTransactions(Cash));
+            Assert.Equal(0m, BankAccount.GetAccount(Checking).Balance);
+        }
+
         private static void Transfer(bool isAccount, FinancialTransaction toEdit, Action<Form> answer)
         {
             using (AddTransferForm form = new AddTransferForm(toEdit, isAccount))
