@@ -24,11 +24,13 @@ namespace TeltaTec.BusinessRules
             // The connection string is set before the engine is built because both the engine and
             // later commands read it from DataManager.
             DataManager.SetConnectionString(filename);
-            SqlCeEngine engine = new SqlCeEngine(DataManager.ConnectionString);
-            // Fails if a file already exists at that path; the method never returns false, so
-            // errors surface only as exceptions.
-            engine.CreateDatabase();
-            engine.LocalConnectionString = DataManager.ConnectionString;
+            using (SqlCeEngine engine = new SqlCeEngine(DataManager.ConnectionString))
+            {
+                // Fails if a file already exists at that path; the method never returns false, so
+                // errors surface only as exceptions.
+                engine.CreateDatabase();
+                engine.LocalConnectionString = DataManager.ConnectionString;
+            }
             return true;
         }
 
@@ -186,9 +188,9 @@ namespace TeltaTec.BusinessRules
             cmd.Parameters.Add("@Balance", SqlDbType.Money).Value = 0.0M;
             cmd.Parameters.Add("@AccountName", SqlDbType.NVarChar).Value = StringManager.GetString("txtCash");
             cmd.Parameters.Add("@Abbreviation", SqlDbType.NVarChar).Value = DBNull.Value;
-            cmd.Parameters.Add("@AccountType", SqlDbType.Money).Value = (short) 0;
+            cmd.Parameters.Add("@AccountType", SqlDbType.SmallInt).Value = (short) 0;
             cmd.Parameters.Add("@SequenceNumber", SqlDbType.SmallInt).Value = (short) 0;
-            cmd.Parameters.Add("@IsHidden", SqlDbType.SmallInt).Value = false;
+            cmd.Parameters.Add("@IsHidden", SqlDbType.Bit).Value = false;
             cmd.ExecuteNonQuery();
 
             //Checking 
@@ -197,9 +199,9 @@ namespace TeltaTec.BusinessRules
             cmd.Parameters.Add("@Balance", SqlDbType.Money).Value = 0.0M;
             cmd.Parameters.Add("@AccountName", SqlDbType.NVarChar).Value = StringManager.GetString("txtChecking");
             cmd.Parameters.Add("@Abbreviation", SqlDbType.NVarChar).Value = DBNull.Value;
-            cmd.Parameters.Add("@AccountType", SqlDbType.Money).Value = (short) 1;
+            cmd.Parameters.Add("@AccountType", SqlDbType.SmallInt).Value = (short) 1;
             cmd.Parameters.Add("@SequenceNumber", SqlDbType.SmallInt).Value = (short) 1;
-            cmd.Parameters.Add("@IsHidden", SqlDbType.SmallInt).Value = false;
+            cmd.Parameters.Add("@IsHidden", SqlDbType.Bit).Value = false;
             cmd.ExecuteNonQuery();
         }
     }

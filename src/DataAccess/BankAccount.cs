@@ -465,11 +465,11 @@ namespace TeltaTec.DataAccess
             }
             // AccountType is passed as a short, the same value that GetAccounts reads back with
             // GetInt16.
-            command.Parameters.Add("@AccountType", SqlDbType.Money).Value = (short)this.AccountType;
+            command.Parameters.Add("@AccountType", SqlDbType.SmallInt).Value = (short)this.AccountType;
             command.Parameters.Add("@SequenceNumber", SqlDbType.SmallInt).Value = SequenceNumber;
             // Every new account is inserted visible, whatever the IsHidden property holds. A
             // hidden state is only stored later through UpdateIsHidden.
-            command.Parameters.Add("@IsHidden", SqlDbType.SmallInt).Value = false;
+            command.Parameters.Add("@IsHidden", SqlDbType.Bit).Value = false;
             // Guid.Empty means no linked category and is stored as NULL. GetAccounts maps NULL
             // back to Guid.Empty, so the value round-trips.
             if (LinkedCategoryID == System.Guid.Empty)

@@ -130,7 +130,7 @@ namespace TeltaTec.DataAccess
                     sqlCommand.Parameters.Add("@Comment", System.Data.SqlDbType.NVarChar).Value = Comment;
                 }
 
-                sqlCommand.Parameters.Add("@SequenceNumber", System.Data.SqlDbType.NVarChar).Value = SequenceNumber;
+                sqlCommand.Parameters.Add("@SequenceNumber", System.Data.SqlDbType.SmallInt).Value = SequenceNumber;
 
                 sqlCommand.ExecuteNonQuery();
             }
@@ -354,7 +354,7 @@ namespace TeltaTec.DataAccess
                     sqlCommand.Parameters.Add("@Comment", System.Data.SqlDbType.NVarChar).Value = Comment;
                 }
 
-                sqlCommand.Parameters.Add("@SequenceNumber", System.Data.SqlDbType.NVarChar).Value = SequenceNumber;
+                sqlCommand.Parameters.Add("@SequenceNumber", System.Data.SqlDbType.SmallInt).Value = SequenceNumber;
 
                 sqlCommand.ExecuteNonQuery();
             }

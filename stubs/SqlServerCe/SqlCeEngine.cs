@@ -5,7 +5,7 @@ namespace System.Data.SqlServerCe
     using System.Text.RegularExpressions;
     using Mono.Data.Sqlite;
 
-    public class SqlCeEngine
+    public class SqlCeEngine : IDisposable
     {
         public SqlCeEngine(string connectionString)
         {
@@ -25,6 +25,13 @@ namespace System.Data.SqlServerCe
                 throw new IOException("The database file already exists: " + path);
             }
             SqliteConnection.CreateFile(path);
+        }
+
+        /// <summary>
+        /// The stand-in holds nothing open between calls, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         /// <summary>
