@@ -250,30 +250,32 @@ namespace TeltaTec.DataAccess
         }
 
         static List<string> _payeeList = new List<string>();
+        static string _payeeListDatabase = string.Empty;
 
         /// <summary>
-        /// The list is loaded on first use and cached for the process; an empty result is queried
-        /// again on each access.
+        /// The list is loaded on first use and cached for the open data file; an empty result, or
+        /// another file switched to since, is queried again on access.
         /// </summary>
         public static List<string> PayeeList
         {
             get
             {
-                if (_payeeList.Count == 0)
+                if (_payeeList.Count == 0 || _payeeListDatabase != DataManager.GetDatabaseName())
                 {
                     _payeeList = GetPayeeList();
+                    _payeeListDatabase = DataManager.GetDatabaseName();
                 }
                 return _payeeList;
             }
         }
 
         /// <summary>
-        /// Adds to the cache only, not the database; duplicates are skipped by exact,
-        /// case-sensitive match.
+        /// Adds to the cache only, not the database, loading the cache first if need be;
+        /// duplicates are skipped by exact, case-sensitive match.
         /// </summary>
         public static List<string> AddToPayeeList(string newItem)
         {
-            if (!(_payeeList.Contains(newItem)))
+            if (!(PayeeList.Contains(newItem)))
             {
                 _payeeList.Add(newItem);
             }
