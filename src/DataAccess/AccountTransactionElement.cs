@@ -143,57 +143,57 @@ namespace TeltaTec.DataAccess
             int lastUpdatePos = reader.GetOrdinal("LastUpdate");
             while (reader.Read())
             {
-                AccountTransactionElement test = new AccountTransactionElement();
-                test.ElementID = reader.GetGuid(elementIDPos);
-                test.TransactionID = reader.GetGuid(transactionIDPos);
-                test.AccountID = reader.GetGuid(accountIDPos);
+                AccountTransactionElement element = new AccountTransactionElement();
+                element.ElementID = reader.GetGuid(elementIDPos);
+                element.TransactionID = reader.GetGuid(transactionIDPos);
+                element.AccountID = reader.GetGuid(accountIDPos);
                 decimal amount = reader.GetDecimal(amountPos);
                 // A negative amount is money spent and is stored in OutAmount as its positive
                 // size. For example, -25.50 gives OutAmount 25.50 and leaves InAmount at 0. A zero
                 // amount goes to InAmount, so only one of the two fields is ever non-zero.
                 if (amount < 0)
                 {
-                    test.OutAmount = -amount;
+                    element.OutAmount = -amount;
                 }
                 else
                 {
-                    test.InAmount = amount;
+                    element.InAmount = amount;
                 }
                 // The running balance starts at zero and adds each signed amount in the query's
                 // date and sequence order, so it is only correct because the list covers every
                 // entry of the account from the first one. For amounts +100 and -30, the balances
                 // are 100 and then 70.
                 balance = balance + amount;
-                test.BalanceAmount = balance;
+                element.BalanceAmount = balance;
                 // A NULL comment leaves the constructor's empty string, so the property is never
                 // null.
                 if (!reader.IsDBNull(elementCommentPos))
                 {
-                    test.ElementComment = reader.GetString(elementCommentPos);
+                    element.ElementComment = reader.GetString(elementCommentPos);
                 }
-                test.SequenceNumber = reader.GetInt16(sequenceNumberPos);
+                element.SequenceNumber = reader.GetInt16(sequenceNumberPos);
                 // The time part is dropped so that entries compare and display by calendar day
                 // only.
-                test.TransactionDate = reader.GetDateTime(transDatePos).Date;
+                element.TransactionDate = reader.GetDateTime(transDatePos).Date;
                 // Description is read with no null check, so the column must never be NULL.
                 // GetString would throw on a NULL value.
-                test.Description = reader.GetString(descriptionPos);
+                element.Description = reader.GetString(descriptionPos);
                 if (!reader.IsDBNull(transCommentPos))
                 {
-                    test.TransactionComment = reader.GetString(transCommentPos);
+                    element.TransactionComment = reader.GetString(transCommentPos);
                 }
                 // The stored Int16 is cast straight to the enum, so a value with no matching
                 // member still produces an enum value without any error.
-                test.AccountType = (AccountTypeEnum)reader.GetInt16(accountTypePos);
-                test.TransactionType = (TransactionTypeEnum)reader.GetInt16(transTypePos);
-                test.IncludedInUpdate = reader.GetBoolean(includedInUpdatePos);
+                element.AccountType = (AccountTypeEnum)reader.GetInt16(accountTypePos);
+                element.TransactionType = (TransactionTypeEnum)reader.GetInt16(transTypePos);
+                element.IncludedInUpdate = reader.GetBoolean(includedInUpdatePos);
                 // A NULL LastUpdate leaves DateTime.MinValue, which marks a transaction that has
                 // never been included in a balance update.
                 if (!reader.IsDBNull(lastUpdatePos))
                 {
-                    test.LastUpdate = reader.GetDateTime(lastUpdatePos);
+                    element.LastUpdate = reader.GetDateTime(lastUpdatePos);
                 }
-                transElements.Add(test);
+                transElements.Add(element);
             }
             // The reader is closed only after every row has been consumed, so the rows must be
             // read before returning.
@@ -208,7 +208,7 @@ namespace TeltaTec.DataAccess
         /// <returns>The account transaction element.</returns>
         public static AccountTransactionElement GetAccountTransactionElement(Guid transactionID)
         {
-            AccountTransactionElement test = new AccountTransactionElement();
+            AccountTransactionElement element = new AccountTransactionElement();
             decimal balance = 0;
             SqlCeCommand finTransactionsCmd = DataManager.GetCommand();
             // This uses the same column list as GetAccountTransactions, so the ordinal lookups
@@ -235,43 +235,43 @@ namespace TeltaTec.DataAccess
             // found".
             if (reader.Read())
             {
-                test.ElementID = reader.GetGuid(elementIDPos);
-                test.TransactionID = reader.GetGuid(transactionIDPos);
-                test.AccountID = reader.GetGuid(accountIDPos);
+                element.ElementID = reader.GetGuid(elementIDPos);
+                element.TransactionID = reader.GetGuid(transactionIDPos);
+                element.AccountID = reader.GetGuid(accountIDPos);
                 decimal amount = reader.GetDecimal(amountPos);
                 if (amount < 0)
                 {
-                    test.OutAmount = -amount;
+                    element.OutAmount = -amount;
                 }
                 else
                 {
-                    test.InAmount = amount;
+                    element.InAmount = amount;
                 }
                 // Only one row is read, so the balance here always equals that row's own signed
                 // amount, not an account balance.
                 balance = balance + amount;
-                test.BalanceAmount = balance;
+                element.BalanceAmount = balance;
                 if (!reader.IsDBNull(elementCommentPos))
                 {
-                    test.ElementComment = reader.GetString(elementCommentPos);
+                    element.ElementComment = reader.GetString(elementCommentPos);
                 }
-                test.SequenceNumber = reader.GetInt16(sequenceNumberPos);
-                test.TransactionDate = reader.GetDateTime(transDatePos).Date;
-                test.Description = reader.GetString(descriptionPos);
+                element.SequenceNumber = reader.GetInt16(sequenceNumberPos);
+                element.TransactionDate = reader.GetDateTime(transDatePos).Date;
+                element.Description = reader.GetString(descriptionPos);
                 if (!reader.IsDBNull(transCommentPos))
                 {
-                    test.TransactionComment = reader.GetString(transCommentPos);
+                    element.TransactionComment = reader.GetString(transCommentPos);
                 }
-                test.AccountType = (AccountTypeEnum)reader.GetInt16(accountTypePos);
-                test.TransactionType = (TransactionTypeEnum)reader.GetInt16(transTypePos);
-                test.IncludedInUpdate = reader.GetBoolean(includedInUpdatePos);
+                element.AccountType = (AccountTypeEnum)reader.GetInt16(accountTypePos);
+                element.TransactionType = (TransactionTypeEnum)reader.GetInt16(transTypePos);
+                element.IncludedInUpdate = reader.GetBoolean(includedInUpdatePos);
                 if (!reader.IsDBNull(lastUpdatePos))
                 {
-                    test.LastUpdate = reader.GetDateTime(lastUpdatePos);
+                    element.LastUpdate = reader.GetDateTime(lastUpdatePos);
                 }
             }
             reader.Close();
-            return test;
+            return element;
         }
 
         /// <summary>
@@ -303,43 +303,43 @@ namespace TeltaTec.DataAccess
             // A transaction ID with no elements gives an empty list, not null.
             while (reader.Read())
             {
-                AccountTransactionElement test = new AccountTransactionElement();
-                test.ElementID = reader.GetGuid(elementIDPos);
-                test.TransactionID = reader.GetGuid(transactionIDPos);
-                test.AccountID = reader.GetGuid(accountIDPos);
+                AccountTransactionElement element = new AccountTransactionElement();
+                element.ElementID = reader.GetGuid(elementIDPos);
+                element.TransactionID = reader.GetGuid(transactionIDPos);
+                element.AccountID = reader.GetGuid(accountIDPos);
                 decimal amount = reader.GetDecimal(amountPos);
                 if (amount < 0)
                 {
-                    test.OutAmount = -amount;
+                    element.OutAmount = -amount;
                 }
                 else
                 {
-                    test.InAmount = amount;
+                    element.InAmount = amount;
                 }
                 // The total here runs only over the elements of this one transaction, in the order
                 // the reader returns them, because this query has no ORDER BY. After the last
                 // element it holds the transaction's net amount.
                 balance = balance + amount;
-                test.BalanceAmount = balance;
+                element.BalanceAmount = balance;
                 if (!reader.IsDBNull(elementCommentPos))
                 {
-                    test.ElementComment = reader.GetString(elementCommentPos);
+                    element.ElementComment = reader.GetString(elementCommentPos);
                 }
-                test.SequenceNumber = reader.GetInt16(sequenceNumberPos);
-                test.TransactionDate = reader.GetDateTime(transDatePos).Date;
-                test.Description = reader.GetString(descriptionPos);
+                element.SequenceNumber = reader.GetInt16(sequenceNumberPos);
+                element.TransactionDate = reader.GetDateTime(transDatePos).Date;
+                element.Description = reader.GetString(descriptionPos);
                 if (!reader.IsDBNull(transCommentPos))
                 {
-                    test.TransactionComment = reader.GetString(transCommentPos);
+                    element.TransactionComment = reader.GetString(transCommentPos);
                 }
-                test.AccountType = (AccountTypeEnum)reader.GetInt16(accountTypePos);
-                test.TransactionType = (TransactionTypeEnum)reader.GetInt16(transTypePos);
-                test.IncludedInUpdate = reader.GetBoolean(includedInUpdatePos);
+                element.AccountType = (AccountTypeEnum)reader.GetInt16(accountTypePos);
+                element.TransactionType = (TransactionTypeEnum)reader.GetInt16(transTypePos);
+                element.IncludedInUpdate = reader.GetBoolean(includedInUpdatePos);
                 if (!reader.IsDBNull(lastUpdatePos))
                 {
-                    test.LastUpdate = reader.GetDateTime(lastUpdatePos);
+                    element.LastUpdate = reader.GetDateTime(lastUpdatePos);
                 }
-                transElements.Add(test);
+                transElements.Add(element);
             }
             reader.Close();
             return transElements;
