@@ -76,7 +76,7 @@ namespace TeltaTec.Views
                 List<AccountTransactionElement> elementsForTransaction = AccountTransactionElement.GetElementsForTransaction(this._transaction.TransactionID);
                 BankAccount accountFrom = null;
                 BankAccount accountTo = null;
-                decimal zero = decimal.Zero;
+                decimal amount = decimal.Zero;
                 foreach (AccountTransactionElement element in elementsForTransaction)
                 {
                     BankAccount account = BankAccount.GetAccount(element.AccountID);
@@ -91,13 +91,13 @@ namespace TeltaTec.Views
                         else
                         {
                             accountTo = account;
-                            zero = element.InAmount;
+                            amount = element.InAmount;
                         }
                     }
                     else if (element.InAmount > decimal.Zero)
                     {
                         accountTo = account;
-                        zero = element.InAmount;
+                        amount = element.InAmount;
                     }
                     else
                     {
@@ -113,8 +113,8 @@ namespace TeltaTec.Views
                 this.comboBoxTo.SelectedItem = accountTo;
                 this.comboBoxTo.Text = accountTo.AccountName;
                 this.dateTimePicker1.Value = this._transaction.TransactionDate;
-                this.textBoxTotalAmount.Text = zero.ToString("C");
-                this._specifiedTransferAmount = zero;
+                this.textBoxTotalAmount.Text = amount.ToString("C");
+                this._specifiedTransferAmount = amount;
                 if (this._specifiedTransferAmount < decimal.Zero)
                 {
                     this.textBoxTotalAmount.ForeColor = Color.Red;
@@ -128,32 +128,32 @@ namespace TeltaTec.Views
             }
             else
             {
-                List<CategoryTransactionElement> list2 = CategoryTransactionElement.GetElementsForTransaction(this._transaction.TransactionID);
-                Guid emptyCategory = Guid.Empty;
-                Guid categoryTo = Guid.Empty;
+                List<CategoryTransactionElement> elementsForTransaction = CategoryTransactionElement.GetElementsForTransaction(this._transaction.TransactionID);
+                Guid categoryFromID = Guid.Empty;
+                Guid categoryToID = Guid.Empty;
                 decimal amount = decimal.Zero;
-                foreach (CategoryTransactionElement element3 in list2)
+                foreach (CategoryTransactionElement element in elementsForTransaction)
                 {
-                    if (element3.InAmount > decimal.Zero)
+                    if (element.InAmount > decimal.Zero)
                     {
-                        categoryTo = element3.CategoryID;
-                        amount = element3.InAmount;
+                        categoryToID = element.CategoryID;
+                        amount = element.InAmount;
                     }
                     else
                     {
-                        if (element3.OutAmount <= decimal.Zero)
+                        if (element.OutAmount <= decimal.Zero)
                         {
                             continue;
                         }
-                        emptyCategory = element3.CategoryID;
+                        categoryFromID = element.CategoryID;
                     }
                 }
-                BudgetCategory category = BudgetCategory.GetCategory(emptyCategory);
-                BudgetCategory category2 = BudgetCategory.GetCategory(categoryTo);
-                this.comboBoxFrom.SelectedItem = category;
-                this.comboBoxFrom.Text = category.CategoryName;
-                this.comboBoxTo.SelectedItem = category2;
-                this.comboBoxTo.Text = category2.CategoryName;
+                BudgetCategory categoryFrom = BudgetCategory.GetCategory(categoryFromID);
+                BudgetCategory categoryTo = BudgetCategory.GetCategory(categoryToID);
+                this.comboBoxFrom.SelectedItem = categoryFrom;
+                this.comboBoxFrom.Text = categoryFrom.CategoryName;
+                this.comboBoxTo.SelectedItem = categoryTo;
+                this.comboBoxTo.Text = categoryTo.CategoryName;
                 this.dateTimePicker1.Value = this._transaction.TransactionDate;
                 this.textBoxTotalAmount.Text = amount.ToString("C");
                 this._specifiedTransferAmount = amount;
@@ -213,18 +213,18 @@ namespace TeltaTec.Views
                 element.TransactionID = this._transaction.TransactionID;
                 if (this._isAccount)
                 {
-                    BankAccount account = (BankAccount) this.comboBoxFrom.SelectedItem;
-                    element.AccountID = account.AccountID;
-                    if (account.AccountType == AccountTypeEnum.Credit)
+                    BankAccount accountFrom = (BankAccount) this.comboBoxFrom.SelectedItem;
+                    element.AccountID = accountFrom.AccountID;
+                    if (accountFrom.AccountType == AccountTypeEnum.Credit)
                     {
                         this._transaction.TransactionType = TransactionTypeEnum.CashAdvance;
                     }
                 }
                 else
                 {
-                    BudgetCategory category = (BudgetCategory) this.comboBoxFrom.SelectedItem;
-                    element.CategoryID = category.CategoryID;
-                    if (category.CategoryType == CategoryTypeEnum.Personal)
+                    BudgetCategory categoryFrom = (BudgetCategory) this.comboBoxFrom.SelectedItem;
+                    element.CategoryID = categoryFrom.CategoryID;
+                    if (categoryFrom.CategoryType == CategoryTypeEnum.Personal)
                     {
                         personalTransfer = true;
                     }
@@ -256,14 +256,14 @@ namespace TeltaTec.Views
                 element.TransactionID = this._transaction.TransactionID;
                 if (this._isAccount)
                 {
-                    BankAccount account2 = (BankAccount) this.comboBoxTo.SelectedItem;
-                    element.AccountID = account2.AccountID;
+                    BankAccount accountTo = (BankAccount) this.comboBoxTo.SelectedItem;
+                    element.AccountID = accountTo.AccountID;
                 }
                 else
                 {
-                    BudgetCategory category2 = (BudgetCategory) this.comboBoxTo.SelectedItem;
-                    element.CategoryID = category2.CategoryID;
-                    if (category2.CategoryType == CategoryTypeEnum.Personal)
+                    BudgetCategory categoryTo = (BudgetCategory) this.comboBoxTo.SelectedItem;
+                    element.CategoryID = categoryTo.CategoryID;
+                    if (categoryTo.CategoryType == CategoryTypeEnum.Personal)
                     {
                         personalTransfer = true;
                     }
@@ -388,7 +388,7 @@ namespace TeltaTec.Views
                 return false;
             }
             // Only zero blocks saving. A negative amount is accepted and shown in red.
-            return !(this._specifiedTransferAmount == decimal.Zero);
+            return this._specifiedTransferAmount != decimal.Zero;
         }
 
         private void TestForEnableSave()
@@ -403,9 +403,8 @@ namespace TeltaTec.Views
         {
             if (this._isAccount)
             {
-                List<BankAccount> list = new List<BankAccount>();
-                list = BankAccount.GetAccounts(true, false);
-                foreach (BankAccount account in list)
+                List<BankAccount> accounts = BankAccount.GetAccounts(true, false);
+                foreach (BankAccount account in accounts)
                 {
                     this.comboBoxFrom.Items.Add(account);
                     // Credit accounts are offered only as a source, and a credit source is what
@@ -418,9 +417,8 @@ namespace TeltaTec.Views
             }
             else
             {
-                List<BudgetCategory> list2 = new List<BudgetCategory>();
-                list2 = BudgetCategory.GetCategories(false);
-                foreach (BudgetCategory category in list2)
+                List<BudgetCategory> categories = BudgetCategory.GetCategories(false);
+                foreach (BudgetCategory category in categories)
                 {
                     this.comboBoxFrom.Items.Add(category);
                     this.comboBoxTo.Items.Add(category);
